@@ -287,8 +287,9 @@ public class PlayerScript : MonoBehaviour {
                         if(!fillMode && breaktimer == 0)
                             blockhit = bbCast(2);
                     }
-                    else
-                    corner1 = bbCast(1);
+                    // In fill mode the press marks the block it is on as the first corner.
+                    if (fillMode && Input.GetMouseButtonDown(0))
+                    corner1 = bbCast(2);
 
                 }
 

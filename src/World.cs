@@ -172,7 +172,7 @@ public class World : MonoBehaviour {
         List<Vector3> chunksToUpdate = new List<Vector3>();
 
         // Steps from corner1 toward corner2 on each axis, including both ends. If two corners
-        // share a coordinate, Sign gives 0 and that loop never runs, so the fill is empty.
+        // share a coordinate, Sign gives 1 for 0, so that loop runs once and fills that one layer.
         for (float i = 0; i != xx - x + Mathf.Sign(xx-x) ; i+= Mathf.Sign(xx-x))
         {
             for(float j = 0; j != yy - y + Mathf.Sign(yy-y); j += Mathf.Sign(yy-y))
