@@ -262,6 +262,7 @@ public class GameTests : IDisposable
 
         World.SetBlock(ahead, Block.air);
         Engine.Quit();
+        // the cell (2, 4, 4) of the chunk at (48, 0, 48), x then y then z
         Assert.Equal(0, System.IO.File.ReadAllBytes(Path.Combine(dir, "Maps/TheMap/48_0_48"))[(2 * 16 + 4) * 16 + 4]);
     }
 
@@ -298,6 +299,8 @@ public class GameTests : IDisposable
         Block block = World.GetBlock(ahead);
         Play(LookAt(ahead), "press 0", "wait 55", "release 0");
         Assert.Same(Block.air, World.GetBlock(ahead));
+        Assert.Contains("LoadPanel", Play("key O", "show"));
+        Assert.DoesNotContain("LoadPanel", Play("key O", "show"));
         Assert.Contains("LoadPanel", Play("key O", "show"));
         Assert.DoesNotContain("LoadPanel", Play("click LoadButton", "wait 70", "show"));
         Assert.Same(block, World.GetBlock(ahead));
