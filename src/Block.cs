@@ -14,8 +14,8 @@ public class Block {
     public static List<Block> blocks = new List<Block>();
 
     /// <summary>
-    /// These statics are created in order, so each constructor call adds references to fields that
-    /// may still be null. blocks ends up with nine entries per constructor call.
+    /// These statics are created in order, and each constructor call adds its own block, so blocks
+    /// holds the nine types in index order.
     /// </summary>
     public static Block air = new Block(0, "Air", true);
     public static Block brick = new Block(1, "Brick", false);
@@ -39,16 +39,8 @@ public class Block {
         this.isTransparent = isTransparent;
         this.name = name;
 
-        //add all blocks
-        blocks.Add(air);
-        blocks.Add(brick);
-        blocks.Add(cobble);
-        blocks.Add(sandbrick);
-        blocks.Add(glass);
-        blocks.Add(stonebrick);
-        blocks.Add(sand);
-        blocks.Add(wood);
-        blocks.Add(stone);
+        //add this block
+        blocks.Add(this);
     }
 
     /// <summary>

@@ -49,6 +49,9 @@ public class GenerateNoise : MonoBehaviour {
 	{
 		if(Input.GetKeyDown(KeyCode.G))
 		{
+			// A loaded map spawned no chunks here, so its ground chunks are the ones raised again.
+			if (chunks == null)
+				chunks = World.chunks.FindAll(c => c.transform.position.y == 0).ConvertAll(c => c.transform.position);
 			StartCoroutine(ShowMeTheNoise());
 		}
 	}

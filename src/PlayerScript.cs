@@ -313,8 +313,8 @@ public class PlayerScript : MonoBehaviour {
                 }
 
 
-                // Middle click toggles the canvas and picks the block under the cursor, which may
-                // be null when that spot has no chunk.
+                // Middle click toggles the canvas and picks the block under the cursor; where that
+                // spot has no chunk, the selected block stays.
                 if (Input.GetMouseButtonDown(2))
                 {
                     if (GameObject.Find("Canvas").GetComponent<Canvas>().enabled)
@@ -327,7 +327,8 @@ public class PlayerScript : MonoBehaviour {
                     }
 
                     Block b = World.GetBlock(hit.point + hit.normal * -0.5f);
-                    currentBlock = b;
+                    if (b != null)
+                        currentBlock = b;
                 }
             }
 

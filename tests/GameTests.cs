@@ -277,13 +277,20 @@ public class GameTests : IDisposable
         Assert.Same(Block.cobble, World.GetBlock(aside + Vector3.up));
         System.IO.File.WriteAllText(Path.Combine(dir, "pos.txt"), "60,30,45");
 
-        NewScene(70);
+        // a middle click before any chunk is loaded keeps the selected block
+        Host.Build(dir);
+        Play("press 2", "release 2", "wait 68");
+        Assert.Same(Block.sand, PlayerScript.player.currentBlock);
         Assert.Equal(64, World.chunks.Count);
         Assert.Same(Block.air, World.GetBlock(ahead));
         Assert.Same(Block.cobble, World.GetBlock(aside + Vector3.up));
         Vector3 player = PlayerScript.player.transform.position;
         Assert.Equal(new Vector2(60, 45), new Vector2(player.x, player.z));
         Assert.True(player.y > 20);
+
+        // key G raises the loaded map's terrain again
+        Play("key G", "wait 70");
+        Assert.NotSame(Block.air, World.GetBlock(ahead));
     }
 
     [Fact]
