@@ -22,7 +22,7 @@ public class GameUI : MonoBehaviour {
 	public void Save () {
 		WorldSerializer.SaveMap ("TheMap");
 		// Position is rounded to whole units before saving, so x 12.6 is stored as 13.
-		GetComponent<InventoryManager> ().Save2 (Mathf.RoundToInt (transform.position.x), Mathf.RoundToInt (transform.position.y), Mathf.RoundToInt (transform.position.z));
+		GetComponent<InventoryManager> ().SavePos (Mathf.RoundToInt (transform.position.x), Mathf.RoundToInt (transform.position.y), Mathf.RoundToInt (transform.position.z));
 	}
 
 	public void OpenCloseCrafting () {

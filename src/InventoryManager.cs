@@ -12,7 +12,7 @@ public class InventoryManager : MonoBehaviour {
 	/// <summary>
 	/// Default x,y,z written on first run.
 	/// </summary>
-	private string blankFile2 = "50,100,50";
+	private string blankPosFile = "50,100,50";
 	//1: sand
 	//2: cobble
 	//3: sandbrick
@@ -34,7 +34,7 @@ public class InventoryManager : MonoBehaviour {
 		{
 			FileStream fs = new FileStream(Application.persistentDataPath + "/pos.txt", FileMode.CreateNew);
 			fs.Close();
-			File.AppendAllText(Application.persistentDataPath + "/pos.txt", blankFile2);
+			File.AppendAllText(Application.persistentDataPath + "/pos.txt", blankPosFile);
 		}
 		// Load must run before the UI refresh, because GetBlockAmount parses invFile.
 		Load();
@@ -98,7 +98,7 @@ public class InventoryManager : MonoBehaviour {
 		GetComponent<GameUI>().UpdateTextInventory();
 	}
 
-	public void Save2 (int x, int y, int z) {
+	public void SavePos (int x, int y, int z) {
 		File.WriteAllText(Application.persistentDataPath + "/pos.txt", x.ToString() + "," + y.ToString() + "," + z.ToString());
 	}
 

@@ -41,7 +41,7 @@ public class PlayerScript : MonoBehaviour {
     void OnApplicationQuit()
     {
         WorldSerializer.SaveMap("TheMap");
-        im.Save2(Mathf.RoundToInt(transform.position.x), Mathf.RoundToInt(transform.position.y), Mathf.RoundToInt(transform.position.z));
+        im.SavePos(Mathf.RoundToInt(transform.position.x), Mathf.RoundToInt(transform.position.y), Mathf.RoundToInt(transform.position.z));
     }
 
     public void openGUI()
@@ -200,7 +200,7 @@ public class PlayerScript : MonoBehaviour {
         if (saveTimer >= 30)
         {
             WorldSerializer.SaveMap("TheMap");
-            im.Save2(Mathf.RoundToInt(transform.position.x), Mathf.RoundToInt(transform.position.y), Mathf.RoundToInt(transform.position.z));
+            im.SavePos(Mathf.RoundToInt(transform.position.x), Mathf.RoundToInt(transform.position.y), Mathf.RoundToInt(transform.position.z));
             saveTimer = 0;
         }
         else
