@@ -158,7 +158,7 @@ public class Chunk : MonoBehaviour {
             tris.Add(count + 3);
             tris.Add(count + 2);
         }
-        float adder = (float)index;
+        float adder = index;
         // Atlas cell from the index, 8 tiles per row and 0.125 UV each. For example index 1 gives
         // cell (0,0) and index 8 gives (7,0). The V value is flipped so row 0 is at the top.
         Vector2 texturePos = new Vector2(index - Mathf.FloorToInt(adder / (texturesX + 1)) * texturesX - 1 , Mathf.FloorToInt(adder / (texturesX + 1)));

@@ -90,7 +90,7 @@ public class InventoryManager : MonoBehaviour {
 		string str = string.Empty;
 		// If invFile holds fewer than nine fields, the indexing here throws.
 		for (int i = 0; i <= 8; i++) {
-			str += invFile [i].ToString ();
+			str += invFile [i];
 			if (i != 8) { str += ","; }
 		}
 		File.WriteAllText(Application.persistentDataPath + "/inv.txt", str);
